@@ -545,6 +545,7 @@ namespace EmulatorFrontend
             imgJoystickStatus.SetBinding(Image.SourceProperty, new Binding() { Source = myjoystick, Path = new PropertyPath("JoystickCount"), IsAsync = true, Converter = new BWSThemeJoystickCountToJoystickImageSourceConverter() });
             #endregion
             StartPictureAnimation();
+            StartTextAnimation();
 
             #region 开始读取图像线程
             // The loader thread is not a background thread, so only the Abort in Window_Closing

@@ -20,30 +20,41 @@ namespace EmulatorFrontend
         }
     }
 
-    public class GameNoteToRomNameConverter : OneWayConverter
+    /// <summary>
+    /// The selected GameNoteLite to one of its texts; "" for no selection.
+    /// </summary>
+    public abstract class GameNoteConverter : OneWayConverter
     {
+        protected abstract String GetText(GameNoteLite gn);
+
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             GameNoteLite gn = value as GameNoteLite;
-            return gn == null ? "" : gn.Rom;
+            return gn == null ? "" : GetText(gn);
         }
     }
 
-    public class GameNoteToEnglishNameConverter : OneWayConverter
+    public class GameNoteToRomNameConverter : GameNoteConverter
     {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        protected override String GetText(GameNoteLite gn)
         {
-            GameNoteLite gn = value as GameNoteLite;
-            return gn == null ? "" : gn.EnglishName;
+            return gn.Rom;
         }
     }
 
-    public class GameNoteToChineseNameConverter : OneWayConverter
+    public class GameNoteToEnglishNameConverter : GameNoteConverter
     {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        protected override String GetText(GameNoteLite gn)
         {
-            GameNoteLite gn = value as GameNoteLite;
-            return gn == null ? "" : gn.ChineseName;
+            return gn.EnglishName;
+        }
+    }
+
+    public class GameNoteToChineseNameConverter : GameNoteConverter
+    {
+        protected override String GetText(GameNoteLite gn)
+        {
+            return gn.ChineseName;
         }
     }
 

@@ -235,6 +235,7 @@ namespace EmulatorFrontend
             // The joystick status image updates asynchronously as the joystick count changes.
             imgJoystickStatus.SetBinding(System.Windows.Controls.Image.SourceProperty, new Binding("JoystickCount") { IsAsync = true, Source = myjoystick, Converter = new JoystickCountToJoystickImageSourceConverter() });
             StartPictureAnimation();
+            StartTextAnimation();
 
             // The loader thread is started only after the bindings and the storyboard exist. Its
             // callbacks use board and the image controls.

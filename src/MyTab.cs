@@ -85,9 +85,6 @@ namespace EmulatorFrontend
         /// </summary>
         public void SelectNext(bool IsLeftDirection)
         {
-            if (ItemsArr.Length == 0)
-                return;
-
             int n = IsLeftDirection ? _Index - 1 : _Index + 1;
             if (n < 0)
                 n = ItemsArr.Length - 1;
