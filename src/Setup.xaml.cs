@@ -14,7 +14,7 @@ namespace EmulatorFrontend
     {
         public JoyServer JoystickServer;
 
-        private static readonly String[] KeyNames = { "上 (Up)", "下 (Down)", "左 (Left)", "右 (Right)", "确定 (Enter)", "返回 (Escape)", "上翻页 (PageUp)", "下翻页 (PageDown)", "关闭游戏" };
+        private static readonly String[] KeyNames = { "上 (Up)", "下 (Down)", "左 (Left)", "右 (Right)", "确定 (Enter)", "退出 (Escape)", "上翻页 (PageUp)", "下翻页 (PageDown)", "关闭游戏 (close game)" };
         private TextBox[] KeyTextBoxes = new TextBox[KeyNames.Length];
         private XmlDocument xmlDoc = new XmlDocument();
         private XmlNodeList JoystickNodes;
