@@ -41,11 +41,11 @@ namespace EmulatorFrontend
         /// </summary>
         Thread ThreadIO;
         /// <summary>
-        /// Error text from the loader thread, shown by F11. Writers lock on the current string
-        /// object, and because concatenation replaces that object, two lockers can hold different
-        /// monitors. ResumeUI also overwrites the text on the UI thread without a lock.
+        /// Error text from the loader thread, shown by F11. Every read and write takes
+        /// ConsoleInfoLock, as the loader appends while ResumeUI overwrites on the UI thread.
         /// </summary>
         String ConsoleInfo = "";
+        readonly Object ConsoleInfoLock = new Object();
         /// <summary>
         /// An auto-reset event wakes the loader once per Set. Several Sets before a wait collapse
         /// into one wake-up, which is why the loader reads only the newest stack entry.
@@ -74,7 +74,7 @@ namespace EmulatorFrontend
             {
                 // The whole file is read into memory and the reader is closed before decoding, so
                 // the image file is not held open. The BitmapImage keeps no file handle.
-                BinaryReader bfrdr1 = new BinaryReader(File.Open(Config.GetMameForegroundDirectory()+@"Resources\default.jpg", FileMode.Open));
+                BinaryReader bfrdr1 = new BinaryReader(File.Open(Config.GetMameForegroundDirectory()+@"Resources\default.jpg", FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 FileInfo fi1 = new FileInfo(Config.GetMameForegroundDirectory()+@"Resources\default.jpg");
                 byte[] byteData1 = bfrdr1.ReadBytes((int)fi1.Length);
                 bfrdr1.Close();
@@ -124,7 +124,7 @@ namespace EmulatorFrontend
                     // The icon is loaded first and shown at once, before any video or picture is
                     // decided. A missing IconFile or a null path lands in the catch and clears the
                     // corner image.
-                    BinaryReader bfrdr2 = new BinaryReader(File.Open(mynote.IconFile, FileMode.Open));
+                    BinaryReader bfrdr2 = new BinaryReader(File.Open(mynote.IconFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     FileInfo fi2 = new FileInfo(mynote.IconFile);
                     byte[] byteData2 = bfrdr2.ReadBytes((int)fi2.Length);
                     bfrdr2.Close();
@@ -196,7 +196,7 @@ namespace EmulatorFrontend
                     {
                         // The message is appended, not replaced, so several failures pile up until
                         // F11 shows them or ResumeUI overwrites the text.
-                        lock (ConsoleInfo)
+                        lock (ConsoleInfoLock)
                         {
                             ConsoleInfo = ConsoleInfo + "播放视频文件发生错误!\r\n\r\n错误信息：\r\n" + "视频文件名：" + VideoFile + "\r\n" + ee.Message + "\r\n\r\n";
                         }
@@ -212,7 +212,7 @@ namespace EmulatorFrontend
                     // Snap and title are loaded the same way as the icon. Each is null when its
                     // file is missing or unreadable, and the final display branch uses those
                     // nulls.
-                    BinaryReader bfrdr1 = new BinaryReader(File.Open(mynote.SnapFile, FileMode.Open));
+                    BinaryReader bfrdr1 = new BinaryReader(File.Open(mynote.SnapFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     FileInfo fi1 = new FileInfo(mynote.SnapFile);
                     byte[] byteData1 = bfrdr1.ReadBytes((int)fi1.Length);
                     bfrdr1.Close();
@@ -227,7 +227,7 @@ namespace EmulatorFrontend
                 try
                 {
                     //显示图片2
-                    BinaryReader bfrdr2 = new BinaryReader(File.Open(mynote.TitleFile, FileMode.Open));
+                    BinaryReader bfrdr2 = new BinaryReader(File.Open(mynote.TitleFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     FileInfo fi2 = new FileInfo(mynote.TitleFile);
                     byte[] byteData2 = bfrdr2.ReadBytes((int)fi2.Length);
                     bfrdr2.Close();
@@ -437,8 +437,8 @@ namespace EmulatorFrontend
                 tmp = tmp + @"<DataTrigger.EnterActions>
                                         <BeginStoryboard>
                                             <Storyboard>
-                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleX"" From=""1"" To="""+((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString()+@""" Duration=""0:0:0.2"" />
-                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleY"" From=""1"" To=""" + ((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString() + @""" Duration=""0:0:0.2"" />
+                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleX"" From=""1"" To="""+((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture)+@""" Duration=""0:0:0.2"" />
+                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleY"" From=""1"" To=""" + ((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + @""" Duration=""0:0:0.2"" />
                                             </Storyboard>
                                         </BeginStoryboard> 
                                </DataTrigger.EnterActions>";
@@ -644,7 +644,7 @@ namespace EmulatorFrontend
             {
                 string consoleinfo;
                 //为了线程同步的需要
-                lock (ConsoleInfo)
+                lock (ConsoleInfoLock)
                 {
                     // The text is copied under the lock so the message box shows a stable snapshot
                     // even if the loader appends more meanwhile.
@@ -779,7 +779,10 @@ namespace EmulatorFrontend
                 delegate
                 {
                     // Replaces, not appends, any loader errors with the launcher's return text.
-                    ConsoleInfo = strReturnInfo;
+                    lock (ConsoleInfoLock)
+                    {
+                        ConsoleInfo = strReturnInfo;
+                    }
                     
                     if(Config.WindowState==2 && Config.isShowForeground)
                         IsEnabled = true;

@@ -802,10 +802,12 @@ namespace EmulatorFrontend
             SetSystemCursor(CursorIPtr, Config.OCR_WAIT);
             if(MouseStatus == 0)
             {
+                bm.Dispose();
                 return;
             }
             else if(MouseStatus == 1)
             {
+                bm.Dispose();
                 Config.ShowCursor(false);
                 return;
             }
@@ -826,6 +828,7 @@ namespace EmulatorFrontend
                 CursorIPtr = bm.GetHicon();
                 SetSystemCursor(CursorIPtr, Config.OCR_SIZEALL);
             }
+            bm.Dispose();
         }
 
         /// <summary>
@@ -882,7 +885,7 @@ namespace EmulatorFrontend
             // The game list XML is positional as well: item 0 holds defaults for the file, item 1
             // holds one child per game at XmlinFileIndex. For each game field, an empty value
             // falls back to the file default at the same child index.
-            xmlDoc.Load(GameListXmlFileList[gnl.XmlFileIndex]);
+            xmlDoc.Load(GetMameForegroundDirectory() + GameListXmlFileList[gnl.XmlFileIndex]);
            
             XmlNodeList nodeList = xmlDoc.SelectSingleNode("mameforeground").ChildNodes;
             XmlNode xn = nodeList.Item(0);
@@ -1205,12 +1208,18 @@ namespace EmulatorFrontend
             // can end the process; StopKillProcess below disarms it.
             joya.KillProcess(gn);
 
-            // WaitForExit comes before reading StandardError. If the emulator writes a lot to a
-            // redirected pipe that nothing reads, it can block while this thread waits.
+            // Both redirected pipes are drained while the emulator runs, so it never blocks on a
+            // full pipe; the error text is read after it exits.
+            System.Threading.Tasks.Task<String> ErrorText = null;
+            if (gn.EmuType == "mame")
+            {
+                pro.StandardOutput.ReadToEndAsync();
+                ErrorText = pro.StandardError.ReadToEndAsync();
+            }
             pro.WaitForExit();
             if (gn.EmuType == "mame")
             {
-                String strTemp = pro.StandardError.ReadToEnd();
+                String strTemp = ErrorText.Result;
                 if (strTemp.Length > 0)
                 {
                     res += "启动程序错误信息：\r\n" + strTemp + "\r\n\r\n";
@@ -1302,7 +1311,7 @@ namespace EmulatorFrontend
                 return;
             }
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.Load(GameListXmlFileList[gn.XmlFileIndex]);
+            xmlDoc.Load(GetMameForegroundDirectory() + GameListXmlFileList[gn.XmlFileIndex]);
             XmlNodeList nodeList = xmlDoc.SelectSingleNode("mameforeground").ChildNodes;
             
             XmlNode xnTmp = nodeList.Item(1);
@@ -1319,7 +1328,7 @@ namespace EmulatorFrontend
                 // Only the runtime attribute of this game's node changes; the whole file is
                 // rewritten. Save failures are ignored.
                 xeChild.SetAttribute("runtime", gn.PlayTimes.ToString());
-                xmlDoc.Save(GameListXmlFileList[gn.XmlFileIndex]);
+                xmlDoc.Save(GetMameForegroundDirectory() + GameListXmlFileList[gn.XmlFileIndex]);
 
 
             }

@@ -117,6 +117,7 @@ namespace EmulatorFrontend
 											Type = this.Type,
 											CoinDelay = this.CoinDelay,
 											MainExeFileName = this.MainExeFileName,
+											ExitMode = this.ExitMode,
 											EmulatorFullPath = this.EmulatorFullPath,
 											LaunchArgs = this.LaunchArgs,
 											SnapFullPath = this.SnapFullPath,  

@@ -27,6 +27,7 @@ namespace EmulatorFrontend
 
         private Thread ThreadIO;
         private string ConsoleInfo = "";
+        private readonly object ConsoleInfoLock = new object();
         private AutoResetEvent ThreadAutoEvent = new AutoResetEvent(false);
         private Stack<GameNoteLite> ThreadSharedStack = new Stack<GameNoteLite>();
 
@@ -145,8 +146,8 @@ namespace EmulatorFrontend
                 str += "<DataTrigger.EnterActions>\r\n" +
                        "                         <BeginStoryboard>\r\n" +
                        "                             <Storyboard>\r\n" +
-                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleX\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString() + "\" Duration=\"0:0:0.2\" />\r\n" +
-                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleY\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString() + "\" Duration=\"0:0:0.2\" />\r\n" +
+                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleX\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
+                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleY\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
                        "                             </Storyboard>\r\n" +
                        "                         </BeginStoryboard> \r\n" +
                        "                </DataTrigger.EnterActions>";
@@ -325,7 +326,7 @@ namespace EmulatorFrontend
                 string info;
                 // This takes a copy under the lock because the loader thread appends to
                 // ConsoleInfo.
-                lock (ConsoleInfo)
+                lock (ConsoleInfoLock)
                 {
                     info = ConsoleInfo;
                 }
@@ -438,7 +439,10 @@ namespace EmulatorFrontend
             this.Dispatcher.Invoke(new Action(() =>
             {
 
-                ConsoleInfo = strReturnInfo;
+                lock (ConsoleInfoLock)
+                {
+                    ConsoleInfo = strReturnInfo;
+                }
 
                 // This must match HideUI: full screen with the foreground option only disabled the
                 // window, and every other mode hid it.
@@ -612,7 +616,7 @@ namespace EmulatorFrontend
             BitmapImage DefaultImage = null;
             try
             {
-                fstrRead = new BinaryReader(File.Open(Config.GetMameForegroundDirectory() + "Resources\\default.jpg", FileMode.Open));
+                fstrRead = new BinaryReader(File.Open(Config.GetMameForegroundDirectory() + "Resources\\default.jpg", FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 fi = new FileInfo(Config.GetMameForegroundDirectory() + "Resources\\default.jpg");
                 bt = fstrRead.ReadBytes((int)fi.Length);
 
@@ -652,7 +656,7 @@ namespace EmulatorFrontend
                     // The file is read fully into memory before decoding, so the BitmapImage keeps
                     // no handle on the file. A missing or unreadable file falls to the catch and
                     // gives a null image.
-                    fstrRead = new BinaryReader(File.Open(gn.IconFile, FileMode.Open));
+                    fstrRead = new BinaryReader(File.Open(gn.IconFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     fi = new FileInfo(gn.IconFile);
                     bt = fstrRead.ReadBytes((int)fi.Length);
 
@@ -709,9 +713,8 @@ namespace EmulatorFrontend
                     }
                     catch (Exception excp)
                     {
-                        // ConsoleInfo is reassigned by +=, so the lock object changes with each
-                        // append. F11 reads the text that builds up here.
-                        lock (ConsoleInfo)
+                        // F11 reads the text that builds up here.
+                        lock (ConsoleInfoLock)
                         {
                             ConsoleInfo += "播放视频文件发生错误!\r\n\r\n错误信息：\r\n视频文件名：" + VideoFile + "\r\n" + excp.Message + "\r\n\r\n";
                         }
@@ -725,7 +728,7 @@ namespace EmulatorFrontend
                 #region load image
                 try
                 {
-                    fstrRead = new BinaryReader(File.Open(gn.SnapFile, FileMode.Open));
+                    fstrRead = new BinaryReader(File.Open(gn.SnapFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     fi = new FileInfo(gn.SnapFile);
                     bt = fstrRead.ReadBytes((int)fi.Length);
 
@@ -744,7 +747,7 @@ namespace EmulatorFrontend
 
                 try
                 {
-                    fstrRead = new BinaryReader(File.Open(gn.TitleFile, FileMode.Open));
+                    fstrRead = new BinaryReader(File.Open(gn.TitleFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     fi = new FileInfo(gn.TitleFile);
                     bt = fstrRead.ReadBytes((int)fi.Length);
 

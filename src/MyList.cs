@@ -80,9 +80,11 @@ namespace EmulatorFrontend
 			if(this.Items.Count <= 1)	//没啥可切换的
 				return;
 
-			// Requires a selected item whose container has been generated. If it has not, listItem
-			// is null.
+			// Needs a selected item whose container has been generated; without one there is no
+			// item height to page by, so nothing moves.
 			ListBoxItem listItem = this.ItemContainerGenerator.ContainerFromItem(this.SelectedItem) as ListBoxItem;
+			if(listItem == null)
+				return;
 			double CurrnetItemHeight = listItem.ActualHeight;
 
 			int ItemNum = (int)((this.ActualHeight - 10.0) / CurrnetItemHeight);

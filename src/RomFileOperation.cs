@@ -42,10 +42,8 @@ namespace EmulatorFrontend
 						continue;
 
 					string name = info.Name.ToLower();
-					// Assumes a three-letter extension, for example "sf2.zip" becomes "sf2". A
-					// file with a shorter name, or no extension, is cut wrongly, and a name under
-					// four characters throws.
-					name = name.Substring(0, name.Length-4);
+					// The extension is dropped, for example "sf2.zip" and "sf2.7z" become "sf2".
+					name = Path.GetFileNameWithoutExtension(name);
 					if( ControlledRomsFile.Contains( name ) == false )
 						ControlledRomsFile.Add( name );
 				}
@@ -70,9 +68,8 @@ namespace EmulatorFrontend
 			//利用Rom字典文件，返回有效的游戏信息列表
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			// The dictionary path is relative to the current working directory, not to the
-			// executable folder.
-			doc.Load(@".\"+ RomDict);
+			// The dictionary is read from the executable folder.
+			doc.Load(Config.GetMameForegroundDirectory() + RomDict);
 
 			XmlNodeList games = doc.SelectSingleNode("games").ChildNodes;
 			SortedList<String, GameNoteLite> NoteIndex = new SortedList<String, GameNoteLite>();		//游戏信息名字排序表
@@ -281,7 +278,7 @@ namespace EmulatorFrontend
 		  }
 
 		  //保存XML文档
-		  doc.Save(@".\MameRomList.xml");
+		  doc.Save(Config.GetMameForegroundDirectory() + @"MameRomList.xml");
           NoteList.Clear();
 
         }
@@ -444,7 +441,7 @@ namespace EmulatorFrontend
 		  }
 
 		  //保存XML文档
-		  doc.Save(@".\DemulRomList.xml");
+		  doc.Save(Config.GetMameForegroundDirectory() + @"DemulRomList.xml");
           NoteList.Clear();
 
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using EmulatorFrontend;
 using Xunit;
 
@@ -63,6 +64,25 @@ namespace EmulatorFrontend.Tests
 
             RomFileOperation.AddGamesToList(list, file, 4);
             Assert.Equal(2, list.Count);
+        }
+
+        [Fact]
+        public void RomScanDropsExtensionsOfAnyLength()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(dir, "mslug"));
+            foreach (string name in new[] { "sf2.zip", "kof98.7z", "ab" })
+                File.WriteAllText(Path.Combine(dir, name), "");
+            MethodInfo scan = typeof(RomFileOperation).GetMethod("GetExistedRomsFileList", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                List<string> roms = (List<string>)scan.Invoke(null, new object[] { dir });
+                Assert.Equal(new[] { "ab", "kof98", "mslug", "sf2" }, roms);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
