@@ -393,8 +393,8 @@ namespace EmulatorFrontend
             myTab.Height = Config.ThemeBlackWhiteSlim.TabHeight;
             myTab.FontName = Config.ThemeBlackWhiteSlim.TabFontName;
             myTab.TabFontSize = Config.ThemeBlackWhiteSlim.TabFontSize;
-            myTab.selectedforebroundclr = Config.ThemeBlackWhiteSlim.TabFontSelectedColor;
-            myTab.unselectedforebroundclr = Config.ThemeBlackWhiteSlim.TabFontUnselectedColor;
+            myTab.selectedforegroundclr = Config.ThemeBlackWhiteSlim.TabFontSelectedColor;
+            myTab.unselectedforegroundclr = Config.ThemeBlackWhiteSlim.TabFontUnselectedColor;
 
 
             GameListBox.Foreground = new SolidColorBrush(Config.ThemeBlackWhiteSlim.GameListFontUnselectedColor);
@@ -763,7 +763,7 @@ namespace EmulatorFrontend
             {
                 Joystick = myjoystick,
                 gn = gn,
-                ResumeUI = new ThreadInfoPack.ResumeUIMehod(ResumeUI)
+                ResumeUI = new ThreadInfoPack.ResumeUIMethod(ResumeUI)
             };
             Thread t = new Thread(Config.ThreadLaunchGame);
             t.Start(tip);

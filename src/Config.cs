@@ -1159,13 +1159,13 @@ namespace EmulatorFrontend
             JoyServer joya = tip.Joystick;
             
             Process pro = new Process();
-            String strDictory = gn.EmulatorFullPath;
+            String strDirectory = gn.EmulatorFullPath;
             // The working directory is the folder of the emulator executable. A path with no
             // backslash gives -1 here and Substring throws, so EmulatorFullPath must be a full
             // path.
-            int i = strDictory.LastIndexOf('\\');
-            strDictory = strDictory.Substring(0, i);
-            pro.StartInfo.WorkingDirectory = strDictory;
+            int i = strDirectory.LastIndexOf('\\');
+            strDirectory = strDirectory.Substring(0, i);
+            pro.StartInfo.WorkingDirectory = strDirectory;
             pro.StartInfo.FileName = gn.EmulatorFullPath;
             String res = "启动程序：\r\n" + gn.EmulatorFullPath + "\r\n\r\n";
             if (gn.LaunchArgs.Length > 0)

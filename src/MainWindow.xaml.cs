@@ -110,8 +110,8 @@ namespace EmulatorFrontend
             myTab.Height = Config.TabHeight;
             myTab.FontName = Config.TabFontName;
             myTab.TabFontSize = Config.TabFontSize;
-            myTab.selectedforebroundclr = Config.TabFontSelectedColor;
-            myTab.unselectedforebroundclr = Config.TabFontUnselectedColor;
+            myTab.selectedforegroundclr = Config.TabFontSelectedColor;
+            myTab.unselectedforegroundclr = Config.TabFontUnselectedColor;
 
             GameListBox.Foreground = new System.Windows.Media.SolidColorBrush(Config.GameListFontUnselectedColor);
             GameListBox.FontSize = Config.GameListFontSize;
@@ -423,7 +423,7 @@ namespace EmulatorFrontend
             ThreadInfoPack pack = new ThreadInfoPack();
             pack.Joystick = myjoystick;            
             pack.gn = gn;
-            pack.ResumeUI = new ThreadInfoPack.ResumeUIMehod(this.ResumeUI);
+            pack.ResumeUI = new ThreadInfoPack.ResumeUIMethod(this.ResumeUI);
             // The game runs on its own thread. ResumeUI is passed in so that thread can restore
             // the window when the game exits.
             Thread LaunchThread = new Thread(new ParameterizedThreadStart(Config.ThreadLaunchGame));

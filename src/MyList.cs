@@ -85,9 +85,9 @@ namespace EmulatorFrontend
 			ListBoxItem listItem = this.ItemContainerGenerator.ContainerFromItem(this.SelectedItem) as ListBoxItem;
 			if(listItem == null)
 				return;
-			double CurrnetItemHeight = listItem.ActualHeight;
+			double CurrentItemHeight = listItem.ActualHeight;
 
-			int ItemNum = (int)((this.ActualHeight - 10.0) / CurrnetItemHeight);
+			int ItemNum = (int)((this.ActualHeight - 10.0) / CurrentItemHeight);
 
 	    if(IsPageDown)
 	    {

@@ -25,8 +25,8 @@ namespace EmulatorFrontend
         public double ItemHeight { get; set; }
         public String FontName { get; set; }
         public double TabFontSize { get; set; }
-        public Color selectedforebroundclr;
-        public Color unselectedforebroundclr;
+        public Color selectedforegroundclr;
+        public Color unselectedforegroundclr;
 
         private List<GameNoteLite>[] ItemsArr = new List<GameNoteLite>[0];
         private int _Index = 0;
@@ -107,11 +107,11 @@ namespace EmulatorFrontend
                 return;
 
             TextBlock oldText = (TextBlock)((Border)Children[_Index]).Child;
-            oldText.Foreground = new SolidColorBrush(unselectedforebroundclr);
+            oldText.Foreground = new SolidColorBrush(unselectedforegroundclr);
             oldText.RenderTransform = null;
 
             TextBlock newText = (TextBlock)((Border)Children[ItemNo]).Child;
-            newText.Foreground = new SolidColorBrush(selectedforebroundclr);
+            newText.Foreground = new SolidColorBrush(selectedforegroundclr);
             newText.RenderTransform = new ScaleTransform(TextAmplifier, TextAmplifier);
 
             _Index = ItemNo;

@@ -11,10 +11,10 @@ namespace EmulatorFrontend
         /// <summary>
         /// Gets the launch report, which the window keeps for F11.
         /// </summary>
-        public delegate void ResumeUIMehod(String strReturnInfo);
+        public delegate void ResumeUIMethod(String strReturnInfo);
 
         public JoyServer Joystick;
         public GameNote gn;
-        public ResumeUIMehod ResumeUI;
+        public ResumeUIMethod ResumeUI;
     }
 }
