@@ -468,42 +468,42 @@ namespace EmulatorFrontend
             #endregion 加载列表模板
             txtblkChnName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
             txtblkChnName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
-            SolidColorBrush myscb = new SolidColorBrush(); myscb.Color = Config.ThemeBlackWhiteSlim.RomInfoFontColor;
-            txtblkChnName.Foreground = myscb;
+            SolidColorBrush romInfoBrush = new SolidColorBrush(); romInfoBrush.Color = Config.ThemeBlackWhiteSlim.RomInfoFontColor;
+            txtblkChnName.Foreground = romInfoBrush;
 
             txtblkEngName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
             txtblkEngName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
-            txtblkEngName.Foreground = myscb;
+            txtblkEngName.Foreground = romInfoBrush;
 
             txtblkRomName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
             txtblkRomName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
-            txtblkRomName.Foreground = myscb;
+            txtblkRomName.Foreground = romInfoBrush;
 
 
             ControlInfoTextBlk.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.StatusbarFontName);
             ControlInfoTextBlk.FontSize = Config.ThemeBlackWhiteSlim.StatusbarFontSize;
-            SolidColorBrush myscbsb = new SolidColorBrush(); myscbsb.Color = Config.ThemeBlackWhiteSlim.StatusbarFontColor;
-            ControlInfoTextBlk.Foreground = myscbsb;
+            SolidColorBrush statusbarBrush = new SolidColorBrush(); statusbarBrush.Color = Config.ThemeBlackWhiteSlim.StatusbarFontColor;
+            ControlInfoTextBlk.Foreground = statusbarBrush;
 
 
             txtblkRomIndex.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.StatusbarFontName);
             txtblkRomIndex.FontSize = Config.ThemeBlackWhiteSlim.StatusbarFontSize;
-            txtblkRomIndex.Foreground = myscbsb; 
+            txtblkRomIndex.Foreground = statusbarBrush; 
             
             txtblkRomCount.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.StatusbarFontName);
             txtblkRomCount.FontSize = Config.ThemeBlackWhiteSlim.StatusbarFontSize;
-            txtblkRomCount.Foreground = myscbsb; 
+            txtblkRomCount.Foreground = statusbarBrush; 
             
             downrightinfotxtblk.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.StatusbarFontName);
 
             //设置背景颜色为透明度Rgb(0,0,0)
 
-            SolidColorBrush mybrush = new SolidColorBrush();
+            SolidColorBrush backgroundBrush = new SolidColorBrush();
             // Only the alpha comes from the theme, over black. An alpha of 255 hides the
             // background images completely and 0 leaves them fully visible under the list.
-            mybrush.Color = Color.FromArgb(Config.ThemeBlackWhiteSlim.ImageAlphaChannel,0,0,0);
+            backgroundBrush.Color = Color.FromArgb(Config.ThemeBlackWhiteSlim.ImageAlphaChannel,0,0,0);
 
-            WindowMainGrid.Background = mybrush;
+            WindowMainGrid.Background = backgroundBrush;
 
             MEPlayer.IsMuted = !Config.VideoHasSound;
         #endregion 根据外观配置设置整个窗口
@@ -860,22 +860,22 @@ namespace EmulatorFrontend
             else
             {
 
-                System.Diagnostics.Process IsExit = new System.Diagnostics.Process();
-                IsExit.StartInfo.FileName = "shutdown";
-                IsExit.StartInfo.UseShellExecute = false;
-                IsExit.StartInfo.CreateNoWindow = true;
-                IsExit.StartInfo.RedirectStandardOutput = true;
+                System.Diagnostics.Process process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = "shutdown";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardOutput = true;
                 if (exitdlg.SelectIndex == 2)
                 {
-                    IsExit.StartInfo.Arguments = "-r -t 0";
+                    process.StartInfo.Arguments = "-r -t 0";
                 }
                 if (exitdlg.SelectIndex == 3)
                 {
-                    IsExit.StartInfo.Arguments = "-s -t 0";
+                    process.StartInfo.Arguments = "-s -t 0";
                 }
                 // Shutdown is started before the window closes. The window then closes through
                 // Window_Closing cleanup as usual.
-                IsExit.Start();
+                process.Start();
                 MyClose();
             }
         }

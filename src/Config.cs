@@ -1061,13 +1061,13 @@ namespace EmulatorFrontend
                 return;
             }
             String strExitMode = "";
-            String isMessage = "";
+            String strMainExeExitMode = "";
             // ExitMode is "first;second" or a single value. With one part, both the
             // main-executable step and the emulator step use that same value. With two parts, the
             // first applies to MainExeFileName and the second to the emulator. "message" asks the
             // window to close; anything else kills the process.
             String[] strArr = gn.ExitMode.Split(';');
-            isMessage = strArr[0];
+            strMainExeExitMode = strArr[0];
             if (strArr.Count() == 2)
             {
                 strExitMode = strArr[1];
@@ -1089,7 +1089,7 @@ namespace EmulatorFrontend
                         strTemp = pro.MainModule.FileName;
                         if (strTemp == gn.MainExeFileName)
                         {
-                            if (isMessage == "message")
+                            if (strMainExeExitMode == "message")
                             {
                                 pro.CloseMainWindow();
                             }
@@ -1156,7 +1156,7 @@ namespace EmulatorFrontend
             // otherwise tip is null and the next line throws.
             ThreadInfoPack tip = obj as ThreadInfoPack;
             GameNote gn = tip.gn;
-            JoyServer joya = tip.Joystick;
+            JoyServer joystick = tip.Joystick;
             
             Process pro = new Process();
             String strDirectory = gn.EmulatorFullPath;
@@ -1206,7 +1206,7 @@ namespace EmulatorFrontend
 
             // The joystick watcher is armed only after a successful start, so a close-game combo
             // can end the process; StopKillProcess below disarms it.
-            joya.KillProcess(gn);
+            joystick.KillProcess(gn);
 
             // Both redirected pipes are drained while the emulator runs, so it never blocks on a
             // full pipe; the error text is read after it exits.
@@ -1258,7 +1258,7 @@ namespace EmulatorFrontend
             }
             // The watcher is stopped before the UI is resumed, so a late combo cannot target a
             // process that has already finished.
-            joya.StopKillProcess();
+            joystick.StopKillProcess();
             tip.ResumeUI.Invoke(res);
             pro.Close();
             pro.Dispose();

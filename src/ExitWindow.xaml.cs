@@ -192,11 +192,11 @@ namespace EmulatorFrontend
             ScaleTransform scale = new ScaleTransform();
             newText.RenderTransform = scale;
             newText.RenderTransformOrigin = new Point(0.5, 0.6);
-            AnimationClock myScaleXAnimationClock = anim1.CreateClock();
-            scale.ApplyAnimationClock(ScaleTransform.ScaleXProperty, myScaleXAnimationClock);
+            AnimationClock scaleAnimationClock = anim1.CreateClock();
+            scale.ApplyAnimationClock(ScaleTransform.ScaleXProperty, scaleAnimationClock);
             // One clock drives both axes, so the text scales evenly from 1 to 1.1 over 0.2
             // seconds.
-            scale.ApplyAnimationClock(ScaleTransform.ScaleYProperty, myScaleXAnimationClock);
+            scale.ApplyAnimationClock(ScaleTransform.ScaleYProperty, scaleAnimationClock);
             oldText.RenderTransform = null;
 
             this._Index = ItemNo;

@@ -170,37 +170,37 @@ namespace EmulatorFrontend
 
             txtblkChnName.FontFamily = new FontFamily(Config.RomInfoFontName);
             txtblkChnName.FontSize = Config.RomInfoFontSize;
-            SolidColorBrush key1=new SolidColorBrush();
-            key1.Color = Config.RomInfoFontColor;
-            txtblkChnName.Foreground =key1 ;
+            SolidColorBrush romInfoBrush=new SolidColorBrush();
+            romInfoBrush.Color = Config.RomInfoFontColor;
+            txtblkChnName.Foreground =romInfoBrush ;
 
             txtblkEngName.FontFamily = new FontFamily(Config.RomInfoFontName);
             txtblkEngName.FontSize = Config.RomInfoFontSize;
-            txtblkEngName.Foreground = key1;
+            txtblkEngName.Foreground = romInfoBrush;
 
             txtblkRomName.FontFamily = new FontFamily(Config.RomInfoFontName);
             txtblkRomName.FontSize = Config.RomInfoFontSize;
-            txtblkRomName.Foreground = key1;
+            txtblkRomName.Foreground = romInfoBrush;
 
             ControlInfoTextBlk.FontFamily = new FontFamily(Config.StatusbarFontName);
             ControlInfoTextBlk.FontSize = Config.StatusbarFontSize;
-            SolidColorBrush key2 = new SolidColorBrush();
-            key2.Color = Config.StatusbarFontColor;
-            ControlInfoTextBlk.Foreground = key2;
+            SolidColorBrush statusbarBrush = new SolidColorBrush();
+            statusbarBrush.Color = Config.StatusbarFontColor;
+            ControlInfoTextBlk.Foreground = statusbarBrush;
 
             txtblkRomIndex.FontFamily = new FontFamily(Config.StatusbarFontName);
             txtblkRomIndex.FontSize = Config.StatusbarFontSize;
-            txtblkRomIndex.Foreground = key2;
+            txtblkRomIndex.Foreground = statusbarBrush;
 
             txtblkRomCount.FontFamily = new FontFamily(Config.StatusbarFontName);
             txtblkRomCount.FontSize = Config.StatusbarFontSize;
-            txtblkRomCount.Foreground = key2;
+            txtblkRomCount.Foreground = statusbarBrush;
 
             downrightinfotxtblk.FontFamily = new FontFamily(Config.StatusbarFontName);
 
-            SolidColorBrush key3 = new SolidColorBrush();
-            key3.Color = System.Windows.Media.Color.FromArgb(Config.WindowAlphaChannel, 0, 0, 0);
-            WindowMainGrid.Background = key3;
+            SolidColorBrush backgroundBrush = new SolidColorBrush();
+            backgroundBrush.Color = System.Windows.Media.Color.FromArgb(Config.WindowAlphaChannel, 0, 0, 0);
+            WindowMainGrid.Background = backgroundBrush;
 
             Line1Border.Background = new SolidColorBrush(Config.Line1Color);
             GameListBorder.BorderBrush = new SolidColorBrush(Config.Line2Color);
