@@ -198,7 +198,7 @@ namespace EmulatorFrontend
                         // F11 shows them or ResumeUI overwrites the text.
                         lock (ConsoleInfoLock)
                         {
-                            ConsoleInfo = ConsoleInfo + "播放视频文件发生错误!\r\n\r\n错误信息：\r\n" + "视频文件名：" + VideoFile + "\r\n" + ee.Message + "\r\n\r\n";
+                            ConsoleInfo = ConsoleInfo + "播放视频文件发生错误!\r\n\r\n错误信息：\r\n视频文件名：" + VideoFile + "\r\n" + ee.Message + "\r\n\r\n";
                         }
                         this.Dispatcher.BeginInvoke(new Action(delegate
                         {
@@ -399,21 +399,20 @@ namespace EmulatorFrontend
 
             GameListBox.Foreground = new SolidColorBrush(Config.ThemeBlackWhiteSlim.GameListFontUnselectedColor);
             GameListBox.FontSize = Config.ThemeBlackWhiteSlim.GameListFontSize;
-                    FontFamily myfontfamily = new FontFamily(Config.ThemeBlackWhiteSlim.GameListFontName);
-                    GameListBox.FontFamily = myfontfamily;
+            GameListBox.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.GameListFontName);
 
             //GameListBox item template
             #region 加载列表模板
 
             //判断设置是可能和DataTrigger相关的属性
-            string tmp = "";
+            string tmp;
             // The list item template is built as XAML text so theme values (item height, selected
             // colour, scale factor) can be written in as literals. The Width binding uses
             // ElementName=GameListBox, which is resolved in this window's name scope when the
             // template is applied.
             tmp = @"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
                                          xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""> 
-                                    <Border x:Name=""Bd"" Background=""Transparent"" Padding=""5,2,5,2"" Height="""+Config.ThemeBlackWhiteSlim.GameListItemHeight.ToString()+@""" Width=""{Binding Path"+@"="+@"ActualWidth, ElementName=GameListBox}"">
+                                    <Border x:Name=""Bd"" Background=""Transparent"" Padding=""5,2,5,2"" Height="""+Config.ThemeBlackWhiteSlim.GameListItemHeight.ToString()+@""" Width=""{Binding Path=ActualWidth, ElementName=GameListBox}"">
                                         <TextBlock x:Name=""txtblk"" Text=""{Binding}""  VerticalAlignment=""Center"" RenderTransformOrigin=""0,0.6"">
                                             <TextBlock.RenderTransform>
                                                 <ScaleTransform x:Name=""txtScaleTransform"" />
@@ -421,7 +420,7 @@ namespace EmulatorFrontend
                                         </TextBlock>
                                     </Border>
                                     <DataTemplate.Triggers>
-                                        <DataTrigger Binding=""{Binding IsSelected,RelativeSource={" + @"RelativeSource AncestorType={x:Type ListBoxItem}, Mode=FindAncestor}}""  Value=""True"" >
+                                        <DataTrigger Binding=""{Binding IsSelected,RelativeSource={RelativeSource AncestorType={x:Type ListBoxItem}, Mode=FindAncestor}}""  Value=""True"" >
                                             <Setter TargetName=""txtblk"" Property=""Foreground"" Value="""+Config.ThemeBlackWhiteSlim.GameListFontSelectedColor.ToString() + @""" />
                                             <Setter Property=""Background"" TargetName=""Bd"">
                                                 <Setter.Value>
@@ -437,8 +436,8 @@ namespace EmulatorFrontend
                 tmp = tmp + @"<DataTrigger.EnterActions>
                                         <BeginStoryboard>
                                             <Storyboard>
-                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleX"" From=""1"" To="""+((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture)+@""" Duration=""0:0:0.2"" />
-                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleY"" From=""1"" To=""" + ((double)Config.ThemeBlackWhiteSlim.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + @""" Duration=""0:0:0.2"" />
+                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleX"" From=""1"" To="""+Config.ThemeBlackWhiteSlim.ListTextAmplifier.ToString(System.Globalization.CultureInfo.InvariantCulture)+@""" Duration=""0:0:0.2"" />
+                                                <DoubleAnimation Storyboard.TargetName=""txtScaleTransform"" Storyboard.TargetProperty=""ScaleY"" From=""1"" To=""" + Config.ThemeBlackWhiteSlim.ListTextAmplifier.ToString(System.Globalization.CultureInfo.InvariantCulture) + @""" Duration=""0:0:0.2"" />
                                             </Storyboard>
                                         </BeginStoryboard> 
                                </DataTrigger.EnterActions>";
@@ -449,7 +448,7 @@ namespace EmulatorFrontend
                 // When an item is deselected, a fresh ScaleTransform replaces the animated one,
                 // because the entered storyboard holds its end value. For example, an amplifier of
                 // 2 leaves the text at twice its size until it is reset.
-                tmp = tmp + @"<DataTrigger Binding=""{Binding IsSelected,RelativeSource={" + @"RelativeSource AncestorType={x:Type ListBoxItem}, Mode=FindAncestor}}""  Value=""False"" >
+                tmp = tmp + @"<DataTrigger Binding=""{Binding IsSelected,RelativeSource={RelativeSource AncestorType={x:Type ListBoxItem}, Mode=FindAncestor}}""  Value=""False"" >
                                     <Setter TargetName=""txtblk"" Property=""RenderTransform"">
                                         <Setter.Value>
                                             <ScaleTransform />
@@ -460,23 +459,22 @@ namespace EmulatorFrontend
             tmp = tmp + @"</DataTemplate.Triggers>
                         </DataTemplate>";
             MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(tmp));
-            DataTemplate mydatatemplate = System.Windows.Markup.XamlReader.Load(ms) as DataTemplate;
-            GameListBox.ItemTemplate = mydatatemplate;
+            GameListBox.ItemTemplate = System.Windows.Markup.XamlReader.Load(ms) as DataTemplate;
 
 
 
             #endregion 加载列表模板
             txtblkChnName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
-            txtblkChnName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
+            txtblkChnName.FontSize = Config.ThemeBlackWhiteSlim.RomInfoFontSize;
             SolidColorBrush romInfoBrush = new SolidColorBrush(); romInfoBrush.Color = Config.ThemeBlackWhiteSlim.RomInfoFontColor;
             txtblkChnName.Foreground = romInfoBrush;
 
             txtblkEngName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
-            txtblkEngName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
+            txtblkEngName.FontSize = Config.ThemeBlackWhiteSlim.RomInfoFontSize;
             txtblkEngName.Foreground = romInfoBrush;
 
             txtblkRomName.FontFamily = new FontFamily(Config.ThemeBlackWhiteSlim.RomInfoFontName);
-            txtblkRomName.FontSize = (double)Config.ThemeBlackWhiteSlim.RomInfoFontSize;
+            txtblkRomName.FontSize = Config.ThemeBlackWhiteSlim.RomInfoFontSize;
             txtblkRomName.Foreground = romInfoBrush;
 
 

@@ -356,9 +356,7 @@ namespace EmulatorFrontend
             // Entries keep file order; GameNoteLite.XmlFileIndex indexes into this list.
             for (int i = 0; (i < nl.Count); i++)
             {
-                XmlElement xeChild = (XmlElement)(nl[i]);
-                String str = nl[i].InnerText;
-                GameListXmlFileList.Add(str);
+                GameListXmlFileList.Add(nl[i].InnerText);
             }
             /////////
             xn = nodeList.Item(3);
@@ -417,8 +415,7 @@ namespace EmulatorFrontend
             jd.MaxJoystickCount = int.Parse(xe.GetAttribute("maxcount"));
             // The delay is given in seconds in the XML and stored in milliseconds. For example,
             // 1.5 becomes 1500.
-            var nttt = float.Parse(xe.GetAttribute("timeautodelay"))*1000;
-            jd.timeautodelay = Convert.ToInt32(nttt);
+            jd.timeautodelay = Convert.ToInt32(float.Parse(xe.GetAttribute("timeautodelay")) * 1000);
             jd.timespan = float.Parse(xe.GetAttribute("closegamedelay"));
             jd.IsCombo = bool.Parse(xe.GetAttribute("iscombokey"));
             jd.PeriodTime = int.Parse(xe.GetAttribute("periodtime"));
@@ -1344,8 +1341,7 @@ namespace EmulatorFrontend
         {
             int intShuZuIndex = 0;
             // Class id -1 is the most-played tab. If it is absent, nothing is refreshed.
-            Boolean b = GameClass.GetIndex(-1, ref intShuZuIndex);
-            if (b)
+            if (GameClass.GetIndex(-1, ref intShuZuIndex))
             {
                 List<GameNoteLite> tmplistbox = ListboxItemsArr[intShuZuIndex];
                 tmplistbox.Clear();

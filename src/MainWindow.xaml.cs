@@ -146,8 +146,8 @@ namespace EmulatorFrontend
                 str += "<DataTrigger.EnterActions>\r\n" +
                        "                         <BeginStoryboard>\r\n" +
                        "                             <Storyboard>\r\n" +
-                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleX\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
-                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleY\" From=\"1\" To=\"" + ((double)Config.ListTextAmplifier).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
+                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleX\" From=\"1\" To=\"" + Config.ListTextAmplifier.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
+                       "                                 <DoubleAnimation Storyboard.TargetName=\"txtScaleTransform\" Storyboard.TargetProperty=\"ScaleY\" From=\"1\" To=\"" + Config.ListTextAmplifier.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" Duration=\"0:0:0.2\" />\r\n" +
                        "                             </Storyboard>\r\n" +
                        "                         </BeginStoryboard> \r\n" +
                        "                </DataTrigger.EnterActions>";
