@@ -292,7 +292,6 @@ namespace EmulatorFrontend
         static Config()
         {
             #region Config.xml
-            //第一步 
             XmlDocument xmlDoc = new XmlDocument();
             // The static constructor runs on first use of Config. Any missing file, missing node
             // or bad value here throws TypeInitializationException, and Config then stays unusable
@@ -485,7 +484,6 @@ namespace EmulatorFrontend
         private static void GetWindowUIArgs()
         {
             
-            //第一步 
             XmlDocument xmlDoc = new XmlDocument();
             // ui.xml is also positional: nl[0] to nl[28] in the order assigned below.
             xmlDoc.Load(Config.GetMameForegroundDirectory() + "Resources\\ui.xml");
@@ -536,7 +534,6 @@ namespace EmulatorFrontend
 
         public static ThemeBlackWhiteSlimDef GetThemeBlackWhiteSlimUIArgs()
         {
-            //第一步 
             XmlDocument xmlDoc = new XmlDocument();
             // The alternate theme file has its own layout of 24 values. From nl[15] it differs
             // from the default ui.xml, so the two files are not interchangeable.
@@ -877,7 +874,6 @@ namespace EmulatorFrontend
             {
                 return null;
             }
-            //第一步 
             XmlDocument xmlDoc = new XmlDocument();
             // The game list XML is positional as well: item 0 holds defaults for the file, item 1
             // holds one child per game at XmlinFileIndex. For each game field, an empty value

@@ -76,8 +76,7 @@ namespace EmulatorFrontend
 
         /// <summary>
         /// The window is set to Normal first, because resizing a maximized window does not take
-        /// effect, as the Chinese comment above says. It is then made borderless and sized to the
-        /// primary screen.
+        /// effect. It is then made borderless and sized to the primary screen.
         /// </summary>
         private void SetFullScreen()
         {   //首先设置窗口不是最大化，否则会出BUG
